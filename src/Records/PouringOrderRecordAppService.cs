@@ -1,3 +1,4 @@
+using Zalvotia.Ics.PouringOrder.Enums;
 using Zalvotia.Ics.PouringOrder.Records.Dtos;
 using Zalvotia.Ics.ProjectManagement.Projects;
 using System;
@@ -47,16 +48,16 @@ namespace Zalvotia.Ics.PouringOrder.Records
             switch (input.QueryType)
             {
                 case "Q":
-                    query = query.Where(x => x.State == PouringOrderRecordState.Confirmed);
+                    query = query.Where(x => x.State == PouringOrderCheckState.Checked);
                     break;
                 case "S":
-                    query = query.Where(x => x.QualityState == PouringOrderRecordQualityState.Confirmed);
+                    query = query.Where(x => x.QualityState == PouringOrderCheckState.Checked);
                     break;
                 case "BI":
                     query = query.Where(x =>
-                        x.State == PouringOrderRecordState.Confirmed
-                        && x.QualityState == PouringOrderRecordQualityState.Confirmed
-                        && x.SecurityState == PouringOrderRecordSecurityState.Confirmed
+                        x.State == PouringOrderCheckState.Checked
+                        && x.QualityState == PouringOrderCheckState.Checked
+                        && x.SecurityState == PouringOrderCheckState.Checked
                         && x.BlendState == PouringOrderRecordBlendState.UnUsed
                         );
                     break;

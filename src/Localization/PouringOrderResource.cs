@@ -1,0 +1,3 @@
+namespace Zalvotia.Ics.PouringOrder.Localization;
+
+public class PouringOrderResource;
