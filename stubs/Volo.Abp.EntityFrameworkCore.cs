@@ -34,7 +34,6 @@ public abstract class EfCoreRepository<TEntity, TKey>(IServiceProvider servicePr
         await SaveAsync(entity);
     }
 
-    // Handlers run before the save: what they change is saved with the entity, and a throw saves nothing.
     private async Task<TEntity> SaveAsync(TEntity entity)
     {
         foreach (var handler in serviceProvider.GetServices<ILocalEventHandler<EntityChangedEventData<TEntity>>>())

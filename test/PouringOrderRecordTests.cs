@@ -61,7 +61,8 @@ public class PouringOrderRecordTests : WebApplicationFactory<Program>, ISmsSende
     private async Task<string> Send(HttpMethod method, string path, object body = null, HttpStatusCode status = HttpStatusCode.OK)
     {
         var request = new HttpRequestMessage(method, "/api/app/pouring-order-record" + path) { Content = JsonContent.Create(body) };
-        request.Headers.Add("X-User-Id", _user.Id.ToString());
+        if (status != HttpStatusCode.Unauthorized)
+            request.Headers.Add("X-User-Id", _user.Id.ToString());
         var response = await CreateClient().SendAsync(request);
         Assert.Equal(status, response.StatusCode);
         return await response.Content.ReadAsStringAsync();
@@ -120,8 +121,13 @@ public class PouringOrderRecordTests : WebApplicationFactory<Program>, ISmsSende
     }
 
     [Fact]
-    public async Task Crud_operations_refuse_a_caller_without_user_id() =>
-        Assert.Equal(HttpStatusCode.Unauthorized, (await CreateClient().PostAsJsonAsync("/api/app/pouring-order-record", Input())).StatusCode);
+    public async Task Crud_operations_refuse_a_caller_without_user_id()
+    {
+        var id = (await Create()).Id;
+        await Send(HttpMethod.Post, "", Input(), HttpStatusCode.Unauthorized);
+        await LabCheck(id, HttpStatusCode.Unauthorized);
+        await QualityCheck(id, HttpStatusCode.Unauthorized);
+    }
 
     [Fact]
     public async Task Checks_in_order_record_their_callers_keep_the_component_in_step_and_send_each_notice()
@@ -139,7 +145,6 @@ public class PouringOrderRecordTests : WebApplicationFactory<Program>, ISmsSende
         var id = (await Create("JZL-1", component.Id)).Id;
         AssertStep(true, TestRoomCheckedUnSecurity, "1743143:JZL-1,2026-12-01,12.5:+86138,+86139");
         Assert.Contains("before the lab check", await QualityCheck(id, HttpStatusCode.Forbidden));
-        // Had a rejected change been saved, the next step would send another notice.
         await LabCheck(id);
         AssertStep(true, TestRoomChecked, "1742234:浇筑令试验室检测,JZL-1:+86137");
         var input = Input("JZL-1", component.Id);

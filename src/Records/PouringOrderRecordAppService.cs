@@ -125,6 +125,7 @@ namespace Zalvotia.Ics.PouringOrder.Records
 
         public async Task<PouringOrderRecordDto> UpdateQualityAsync(Guid id, UpdatePouringOrderRecordQualityDto input)
         {
+            CheckPolicy(UpdatePolicyName);
             var pouringOrderRecord = await _repository.GetAsync(id);
             pouringOrderRecord = ObjectMapper.Map<UpdatePouringOrderRecordQualityDto, PouringOrderRecord>(input, pouringOrderRecord);
             pouringOrderRecord.QualityUserId = CurrentUser.Id;
@@ -135,6 +136,7 @@ namespace Zalvotia.Ics.PouringOrder.Records
         }
         public async Task<PouringOrderRecordDto> UpdateSecurityAsync(Guid id, UpdatePouringOrderRecordSecurityDto input)
         {
+            CheckPolicy(UpdatePolicyName);
             var pouringOrderRecord = await _repository.GetAsync(id);
             pouringOrderRecord = ObjectMapper.Map<UpdatePouringOrderRecordSecurityDto, PouringOrderRecord>(input, pouringOrderRecord);
             pouringOrderRecord.SecurityUserId = CurrentUser.Id;
