@@ -17,7 +17,8 @@ app.Use(async (context, next) =>
 {
     context.RequestServices.GetRequiredService<CurrentUser>().Id =
         Guid.TryParse(context.Request.Headers["X-User-Id"], out var userId) ? userId : null;
-    try { await next(); }
+    await using var transaction = await context.RequestServices.GetRequiredService<DbContext>().Database.BeginTransactionAsync();
+    try { await next(); await transaction.CommitAsync(); }
     catch (Exception exception) when (exception is UserFriendlyException or EntityNotFoundException or UnauthorizedAccessException)
     {
         context.Response.StatusCode = exception switch { UserFriendlyException => 403, EntityNotFoundException => 404, _ => 401 };

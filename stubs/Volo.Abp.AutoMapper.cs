@@ -21,7 +21,6 @@ public class AbpAutoMapperOptions
 
 public class AbpAutoMapperModule : AbpModule
 {
-    // Builds and validates the mapper at start.
     public override void OnApplicationInitialization(ApplicationInitializationContext context) =>
         context.ServiceProvider.GetService<IMapper>();
 }

@@ -87,7 +87,6 @@ namespace Volo.Abp.Application
             context.Services.AddConventionalRegistrar(new ApplicationServiceConventionalRegistrar());
     }
 
-    // Microsoft's DI injects no properties: each application service gets its service provider here.
     public class ApplicationServiceConventionalRegistrar : ConventionalRegistrarBase
     {
         public override void AddType(IServiceCollection services, Type type)

@@ -1,4 +1,4 @@
-// Stand-in for Volo.Abp.Settings: reads configuration key Settings:{name}.
+// Stand-in for Volo.Abp.Settings.
 using Microsoft.Extensions.Configuration;
 using Volo.Abp.DependencyInjection;
 

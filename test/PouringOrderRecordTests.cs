@@ -84,6 +84,7 @@ public class PouringOrderRecordTests : WebApplicationFactory<Program>, ISmsSende
     public async Task Create_numbers_empty_codes_of_the_day_and_keeps_a_given_code()
     {
         await Create();
+        await Send(HttpMethod.Post, "", new { projectId = Guid.NewGuid() }, HttpStatusCode.NotFound);
         var created = await Create();
         Assert.Equal(($"JZL{DateTime.Today:yyyyMMdd}-002", "Bridge", "Pier"), (created.Code, created.ProjectName, created.UnitProjectName));
         Assert.Equal("JZL-A", (await Create("JZL-A")).Code);
@@ -123,7 +124,7 @@ public class PouringOrderRecordTests : WebApplicationFactory<Program>, ISmsSende
     [Fact]
     public async Task Crud_operations_refuse_a_caller_without_user_id()
     {
-        var id = (await Create()).Id;
+        var id = Guid.NewGuid();
         await Send(HttpMethod.Post, "", Input(), HttpStatusCode.Unauthorized);
         await LabCheck(id, HttpStatusCode.Unauthorized);
         await QualityCheck(id, HttpStatusCode.Unauthorized);
